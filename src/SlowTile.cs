@@ -1,0 +1,22 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Storage;
+
+namespace Run
+{
+    public class SlowTile : BaseTile
+    {
+        
+
+        public SlowTile(Vector2 pos)
+            : base(pos)
+        {
+
+        }
+
+        public override void Update(GameTime gameTime, float coursePosition)
+        {
+            base.Update(gameTime, coursePosition);
+        }
+    }
+}
