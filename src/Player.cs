@@ -10,7 +10,7 @@ namespace Run
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Input;
     using Microsoft.Xna.Framework.Media;
-    using Run.Audio;
+    using global::Run.Audio;
 
     public class Player
     {

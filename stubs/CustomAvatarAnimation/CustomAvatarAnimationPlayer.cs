@@ -1,0 +1,171 @@
+// Stand-in for the CustomAvatarAnimation library's CustomAvatarAnimationPlayer: plays a custom
+// avatar animation by stepping through its keyframes and holding each bone's latest transform.
+
+#region Using Statements
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+#endregion
+
+namespace CustomAvatarAnimation
+{
+    /// <summary>
+    /// Plays a keyframed avatar animation. Each bone keeps the transform of the last keyframe
+    /// reached for it; bones no keyframe has reached stay at identity.
+    /// </summary>
+    public class CustomAvatarAnimationPlayer
+    {
+        readonly string name;
+        readonly TimeSpan length;
+        readonly Keyframe[] keyframes;
+        readonly Matrix[] bones;
+        readonly ReadOnlyCollection<Matrix> boneTransforms;
+        TimeSpan currentPosition;
+
+        /// <summary>
+        /// The next keyframe to apply.
+        /// </summary>
+        int currentKeyframe;
+
+        /// <summary>
+        /// Sets up the animation at its start. The keyframes are copied and sorted by time (keyframes
+        /// with equal times keep their order), and no keyframe is applied until the first Update.
+        /// </summary>
+        public CustomAvatarAnimationPlayer(string name, TimeSpan length, IList<Keyframe> keyframes)
+        {
+            if (keyframes == null)
+                throw new ArgumentNullException("keyframes");
+            if (length < TimeSpan.Zero)
+                throw new ArgumentOutOfRangeException("length");
+
+            this.name = name;
+            this.length = length;
+
+            List<Keyframe> sorted = new List<Keyframe>(keyframes.Count);
+            for (int i = 0; i < keyframes.Count; i++)
+            {
+                Keyframe keyframe = keyframes[i];
+                if (keyframe == null)
+                    throw new ArgumentException("Keyframe " + i + " is null.", "keyframes");
+                if (keyframe.Bone < 0 || keyframe.Bone >= AvatarRenderer.BoneCount)
+                    throw new ArgumentException("Keyframe " + i + " names bone " + keyframe.Bone + ", outside 0-" + (AvatarRenderer.BoneCount - 1) + ".", "keyframes");
+
+                // Copied, so later changes to the caller's keyframes cannot upset the order.
+                Keyframe copy = new Keyframe();
+                copy.Bone = keyframe.Bone;
+                copy.Time = keyframe.Time;
+                copy.Transform = keyframe.Transform;
+                sorted.Add(copy);
+            }
+            this.keyframes = SortByTime(sorted);
+
+            bones = new Matrix[AvatarRenderer.BoneCount];
+            for (int i = 0; i < bones.Length; i++)
+            {
+                bones[i] = Matrix.Identity;
+            }
+            boneTransforms = new ReadOnlyCollection<Matrix>(bones);
+        }
+
+        /// <summary>
+        /// The animation's name.
+        /// </summary>
+        public string Name
+        {
+            get { return name; }
+        }
+
+        /// <summary>
+        /// How long one play of the animation lasts.
+        /// </summary>
+        public TimeSpan Length
+        {
+            get { return length; }
+        }
+
+        /// <summary>
+        /// How far into the animation it is, from zero to Length.
+        /// </summary>
+        public TimeSpan CurrentPosition
+        {
+            get { return currentPosition; }
+        }
+
+        /// <summary>
+        /// One transform per avatar bone for the current position.
+        /// </summary>
+        public ReadOnlyCollection<Matrix> BoneTransforms
+        {
+            get { return boneTransforms; }
+        }
+
+        /// <summary>
+        /// Moves the animation on by the elapsed time and applies every keyframe passed. Without
+        /// loop it stops at Length. With loop, reaching Length applies the rest of the keyframes,
+        /// then starts again from the first one, so the position wraps into 0..Length.
+        /// </summary>
+        public void Update(TimeSpan elapsedAnimationTime, bool loop)
+        {
+            if (elapsedAnimationTime < TimeSpan.Zero)
+                throw new ArgumentOutOfRangeException("elapsedAnimationTime");
+
+            TimeSpan position = currentPosition + elapsedAnimationTime;
+
+            if (position >= length)
+            {
+                if (loop && length > TimeSpan.Zero)
+                {
+                    // Finish this play, then begin the next from its first keyframe. Any whole
+                    // plays skipped by a long step leave the same pose, so only the remainder
+                    // counts.
+                    ApplyKeyframesUpTo(length);
+                    currentKeyframe = 0;
+                    position = TimeSpan.FromTicks(position.Ticks % length.Ticks);
+                }
+                else
+                {
+                    position = length;
+                }
+            }
+
+            currentPosition = position;
+            ApplyKeyframesUpTo(currentPosition);
+        }
+
+        /// <summary>
+        /// Applies the keyframes from the next one up to and including the given time.
+        /// </summary>
+        void ApplyKeyframesUpTo(TimeSpan time)
+        {
+            while (currentKeyframe < keyframes.Length && keyframes[currentKeyframe].Time <= time)
+            {
+                Keyframe keyframe = keyframes[currentKeyframe];
+                bones[keyframe.Bone] = keyframe.Transform;
+                currentKeyframe++;
+            }
+        }
+
+        /// <summary>
+        /// A stable sort by time: keyframes with the same time stay in the order given.
+        /// </summary>
+        static Keyframe[] SortByTime(List<Keyframe> keyframes)
+        {
+            Keyframe[] result = new Keyframe[keyframes.Count];
+            for (int i = 0; i < keyframes.Count; i++)
+            {
+                // Insertion sort; the input is usually sorted already, which makes this one pass.
+                Keyframe keyframe = keyframes[i];
+                int j = i;
+                while (j > 0 && result[j - 1].Time > keyframe.Time)
+                {
+                    result[j] = result[j - 1];
+                    j--;
+                }
+                result[j] = keyframe;
+            }
+            return result;
+        }
+    }
+}

@@ -1,0 +1,97 @@
+// Stand-in for the Xbox 360 GamerServices AvatarRenderer and AvatarExpression: the console's
+// avatar drawing. There is no avatar model on the PC, so the renderer keeps its matrices and
+// draws nothing.
+
+#region Using Statements
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+#endregion
+
+namespace Microsoft.Xna.Framework.GamerServices
+{
+    /// <summary>
+    /// The face an avatar pulls while drawn. The stand-in has no faces, so it carries nothing.
+    /// </summary>
+    public struct AvatarExpression
+    {
+    }
+
+    /// <summary>
+    /// Draws one avatar. Drawing is a no-op here.
+    /// </summary>
+    public class AvatarRenderer : IDisposable
+    {
+        /// <summary>
+        /// Bones in an avatar skeleton; every bone list holds this many matrices.
+        /// </summary>
+        internal const int BoneCount = 71;
+
+        Matrix world = Matrix.Identity;
+        Matrix view = Matrix.Identity;
+        Matrix projection = Matrix.Identity;
+        bool isDisposed;
+
+        /// <summary>
+        /// Makes a renderer for the given avatar.
+        /// </summary>
+        public AvatarRenderer(AvatarDescription avatarDescription)
+            : this(avatarDescription, true)
+        {
+        }
+
+        /// <summary>
+        /// Makes a renderer for the given avatar. The loading-effect flag is accepted for the
+        /// callers' sake; nothing loads here.
+        /// </summary>
+        public AvatarRenderer(AvatarDescription avatarDescription, bool useLoadingEffect)
+        {
+            if (avatarDescription == null)
+                throw new ArgumentNullException("avatarDescription");
+        }
+
+        /// <summary>
+        /// Where the avatar stands in the world.
+        /// </summary>
+        public Matrix World
+        {
+            get { return world; }
+            set { world = value; }
+        }
+
+        /// <summary>
+        /// The camera's view.
+        /// </summary>
+        public Matrix View
+        {
+            get { return view; }
+            set { view = value; }
+        }
+
+        /// <summary>
+        /// The camera's projection.
+        /// </summary>
+        public Matrix Projection
+        {
+            get { return projection; }
+            set { projection = value; }
+        }
+
+        /// <summary>
+        /// Would draw the avatar posed by the bone transforms; draws nothing here.
+        /// </summary>
+        public void Draw(IList<Matrix> bones, AvatarExpression expression)
+        {
+            if (isDisposed)
+                throw new ObjectDisposedException("AvatarRenderer");
+        }
+
+        /// <summary>
+        /// Releases the renderer. Drawing afterwards throws.
+        /// </summary>
+        public void Dispose()
+        {
+            isDisposed = true;
+        }
+    }
+}
