@@ -14,11 +14,8 @@ namespace Microsoft.Xna.Framework.GamerServices
     /// </summary>
     public class AvatarDescription
     {
-        readonly string owner;
-
-        AvatarDescription(string owner)
+        AvatarDescription()
         {
-            this.owner = owner;
         }
 
         /// <summary>
@@ -38,7 +35,7 @@ namespace Microsoft.Xna.Framework.GamerServices
             if (gamer == null)
                 throw new ArgumentNullException("gamer");
 
-            FetchResult result = new FetchResult(new AvatarDescription(gamer.Gamertag), asyncState);
+            FetchResult result = new FetchResult(new AvatarDescription(), asyncState);
             if (callback != null)
             {
                 callback(result);
@@ -63,15 +60,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public static AvatarDescription CreateRandom()
         {
-            return new AvatarDescription(null);
-        }
-
-        /// <summary>
-        /// Names whose avatar this is, or "random".
-        /// </summary>
-        public override string ToString()
-        {
-            return owner ?? "random";
+            return new AvatarDescription();
         }
 
         /// <summary>

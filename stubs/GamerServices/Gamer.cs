@@ -47,14 +47,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         {
             get { return signedInGamers; }
         }
-
-        /// <summary>
-        /// Returns the gamertag.
-        /// </summary>
-        public override string ToString()
-        {
-            return gamertag;
-        }
     }
 
     /// <summary>

@@ -90,7 +90,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// <summary>
         /// Creates the args for the given profile.
         /// </summary>
-        public SignedOutEventArgs(SignedInGamer gamer)
+        internal SignedOutEventArgs(SignedInGamer gamer)
         {
             this.gamer = gamer;
         }

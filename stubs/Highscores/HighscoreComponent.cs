@@ -180,7 +180,7 @@ namespace Run
         /// <summary>
         /// Raises HighscoresChanged.
         /// </summary>
-        protected virtual void OnHighscoresChanged(Highscore highestScore)
+        void OnHighscoresChanged(Highscore highestScore)
         {
             HighscoresChangedEventHandler handler = HighscoresChanged;
             if (handler != null)

@@ -1,0 +1,104 @@
+using System;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Run;
+using Xunit;
+
+namespace Run.Tests
+{
+    /// <summary>
+    /// The game, started as Program starts it, shared by every test: MonoGame keeps one Game per
+    /// process. Tests step it with made-up frame times and hand key presses to the top screen.
+    /// </summary>
+    public sealed class GameFixture : IDisposable
+    {
+        public readonly global::Run.Run Game;
+        TimeSpan total;
+
+        public GameFixture()
+        {
+            Game = new global::Run.Run();
+            Game.RunOneFrame();
+        }
+
+        public ScreenManager Screens { get { return GameManager.screenManager; } }
+
+        public GameScreen Top { get { return Screens.GetScreens().Last(); } }
+
+        /// <summary>
+        /// Runs frames of 1/60 s, as the game's fixed step does, drawing the last one.
+        /// </summary>
+        public void Step(int frames)
+        {
+            GameTime gameTime = null;
+            for (int i = 0; i < frames; i++)
+            {
+                total += TimeSpan.FromSeconds(1.0 / 60);
+                gameTime = new GameTime(total, TimeSpan.FromSeconds(1.0 / 60));
+                global::Run.Audio.Audio.Update();
+                foreach (GameComponent component in Game.Components.OfType<GameComponent>())
+                {
+                    if (component.Enabled)
+                        component.Update(gameTime);
+                }
+            }
+            if (gameTime != null)
+                Screens.Draw(gameTime);
+        }
+
+        /// <summary>
+        /// Steps until the top screen is of type T and has finished moving on.
+        /// </summary>
+        public T StepUntil<T>(int maxFrames = 600) where T : GameScreen
+        {
+            for (int i = 0; i < maxFrames; i++)
+            {
+                if (Top is T && Top.ScreenState == ScreenState.Active)
+                    return (T)Top;
+                Step(1);
+            }
+            throw new Xunit.Sdk.XunitException("no " + typeof(T).Name + " on top, but " + Top.GetType().Name);
+        }
+
+        /// <summary>
+        /// Hands one new key press by the keyboard player to the top screen, then runs a frame.
+        /// </summary>
+        public void Press(Keys key)
+        {
+            InputState input = new InputState();
+            input.CurrentKeyboardStates[0] = new KeyboardState(key);
+            input.CurrentGamePadStates[0] = new GamePadState();
+            Top.HandleInput(input);
+            Step(1);
+        }
+
+        /// <summary>
+        /// Hands one new button press on a pad to the top screen, then runs a frame.
+        /// </summary>
+        public void Press(Buttons button, PlayerIndex pad)
+        {
+            InputState input = new InputState();
+            input.CurrentGamePadStates[(int)pad] = new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(button), new GamePadDPad());
+            Top.HandleInput(input);
+            Step(1);
+        }
+
+        /// <summary>
+        /// Back to the title with nobody in control, as after a fresh start.
+        /// </summary>
+        internal TitleScreen BackToTitle()
+        {
+            LoadingScreen.Load(Screens, false, null, new TitleScreen());
+            return StepUntil<TitleScreen>();
+        }
+
+        public void Dispose()
+        {
+            Game.Dispose();
+        }
+    }
+
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameFixture> { }
+}
