@@ -77,7 +77,7 @@ namespace Run
             dot = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
             
 
-            // The handler is hooked on a static event, so it stays attached after the screen
+            // The handler is hooked on a static event; UnloadContent unhooks it when the screen
             // closes.
             SignedInGamer.SignedOut += new EventHandler<SignedOutEventArgs>(SignedInGamer_SignedOut);
         }
@@ -184,6 +184,8 @@ namespace Run
         /// </summary>
         public override void UnloadContent()
         {
+            SignedInGamer.SignedOut -= SignedInGamer_SignedOut;
+
             // Scores and wins are recorded before the courses are torn down. This also runs when
             // the screen closes for a sign-out or a retry to the lobby.
             SetHighScores();

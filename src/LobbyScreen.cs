@@ -194,6 +194,7 @@ namespace Run
 
         public override void UnloadContent()
         {
+            SignedInGamer.SignedOut -= SignedInGamer_SignedOut;
             selectedCourse.Unload();
             selectedCourse = null;
 

@@ -116,6 +116,11 @@ namespace Run
             base.LoadContent();
         }
 
+        public override void UnloadContent()
+        {
+            SignedInGamer.SignedOut -= SignedInGamer_SignedOut;
+        }
+
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             // Once the game is unlocked the unlock entry is hidden, so a selection resting on it

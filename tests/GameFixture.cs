@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Run;
@@ -25,6 +26,14 @@ namespace Run.Tests
         public ScreenManager Screens { get { return GameManager.screenManager; } }
 
         public GameScreen Top { get { return Screens.GetScreens().Last(); } }
+
+        /// <summary>
+        /// The screen the manager hands input to: the top one that is on or coming on.
+        /// </summary>
+        GameScreen Focused
+        {
+            get { return Screens.GetScreens().Last(s => s.ScreenState == ScreenState.TransitionOn || s.ScreenState == ScreenState.Active); }
+        }
 
         /// <summary>
         /// Runs frames of 1/60 s, as the game's fixed step does, drawing the last one.
@@ -62,25 +71,25 @@ namespace Run.Tests
         }
 
         /// <summary>
-        /// Hands one new key press by the keyboard player to the top screen, then runs a frame.
+        /// Hands one new key press by the keyboard player to the focused screen, then runs a frame.
         /// </summary>
         public void Press(Keys key)
         {
             InputState input = new InputState();
             input.CurrentKeyboardStates[0] = new KeyboardState(key);
             input.CurrentGamePadStates[0] = new GamePadState();
-            Top.HandleInput(input);
+            Focused.HandleInput(input);
             Step(1);
         }
 
         /// <summary>
-        /// Hands one new button press on a pad to the top screen, then runs a frame.
+        /// Hands one new button press on a pad to the focused screen, then runs a frame.
         /// </summary>
         public void Press(Buttons button, PlayerIndex pad)
         {
             InputState input = new InputState();
             input.CurrentGamePadStates[(int)pad] = new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(button), new GamePadDPad());
-            Top.HandleInput(input);
+            Focused.HandleInput(input);
             Step(1);
         }
 
@@ -91,6 +100,28 @@ namespace Run.Tests
         {
             LoadingScreen.Load(Screens, false, null, new TitleScreen());
             return StepUntil<TitleScreen>();
+        }
+
+        /// <summary>
+        /// Whether the game was told to quit; the flag is cleared, so the shared game goes on.
+        /// </summary>
+        public bool TakeExitRequest()
+        {
+            FieldInfo shouldExit = typeof(Game).GetField("_shouldExit", BindingFlags.NonPublic | BindingFlags.Instance);
+            bool requested = (bool)shouldExit.GetValue(Game);
+            shouldExit.SetValue(Game, false);
+            return requested;
+        }
+
+        /// <summary>
+        /// The title with the keyboard player in control and the menu open.
+        /// </summary>
+        internal TitleScreen TakeControl()
+        {
+            TitleScreen title = BackToTitle();
+            Step(120);
+            Press(Keys.Space);
+            return title;
         }
 
         public void Dispose()

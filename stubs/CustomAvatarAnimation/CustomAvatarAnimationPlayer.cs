@@ -17,7 +17,6 @@ namespace CustomAvatarAnimation
     /// </summary>
     public class CustomAvatarAnimationPlayer
     {
-        readonly string name;
         readonly TimeSpan length;
         readonly Keyframe[] keyframes;
         readonly Matrix[] bones;
@@ -30,36 +29,14 @@ namespace CustomAvatarAnimation
         int currentKeyframe;
 
         /// <summary>
-        /// Sets up the animation at its start. The keyframes are copied and sorted by time (keyframes
-        /// with equal times keep their order), and no keyframe is applied until the first Update.
+        /// Sets up the animation at its start. The keyframes are sorted by time (keyframes with
+        /// equal times keep their order), and no keyframe is applied until the first Update. The
+        /// name is accepted for the callers' sake and not kept.
         /// </summary>
         public CustomAvatarAnimationPlayer(string name, TimeSpan length, IList<Keyframe> keyframes)
         {
-            if (keyframes == null)
-                throw new ArgumentNullException("keyframes");
-            if (length < TimeSpan.Zero)
-                throw new ArgumentOutOfRangeException("length");
-
-            this.name = name;
             this.length = length;
-
-            List<Keyframe> sorted = new List<Keyframe>(keyframes.Count);
-            for (int i = 0; i < keyframes.Count; i++)
-            {
-                Keyframe keyframe = keyframes[i];
-                if (keyframe == null)
-                    throw new ArgumentException("Keyframe " + i + " is null.", "keyframes");
-                if (keyframe.Bone < 0 || keyframe.Bone >= AvatarRenderer.BoneCount)
-                    throw new ArgumentException("Keyframe " + i + " names bone " + keyframe.Bone + ", outside 0-" + (AvatarRenderer.BoneCount - 1) + ".", "keyframes");
-
-                // Copied, so later changes to the caller's keyframes cannot upset the order.
-                Keyframe copy = new Keyframe();
-                copy.Bone = keyframe.Bone;
-                copy.Time = keyframe.Time;
-                copy.Transform = keyframe.Transform;
-                sorted.Add(copy);
-            }
-            this.keyframes = SortByTime(sorted);
+            this.keyframes = SortByTime(keyframes);
 
             bones = new Matrix[AvatarRenderer.BoneCount];
             for (int i = 0; i < bones.Length; i++)
@@ -67,30 +44,6 @@ namespace CustomAvatarAnimation
                 bones[i] = Matrix.Identity;
             }
             boneTransforms = new ReadOnlyCollection<Matrix>(bones);
-        }
-
-        /// <summary>
-        /// The animation's name.
-        /// </summary>
-        public string Name
-        {
-            get { return name; }
-        }
-
-        /// <summary>
-        /// How long one play of the animation lasts.
-        /// </summary>
-        public TimeSpan Length
-        {
-            get { return length; }
-        }
-
-        /// <summary>
-        /// How far into the animation it is, from zero to Length.
-        /// </summary>
-        public TimeSpan CurrentPosition
-        {
-            get { return currentPosition; }
         }
 
         /// <summary>
@@ -103,19 +56,16 @@ namespace CustomAvatarAnimation
 
         /// <summary>
         /// Moves the animation on by the elapsed time and applies every keyframe passed. Without
-        /// loop it stops at Length. With loop, reaching Length applies the rest of the keyframes,
-        /// then starts again from the first one, so the position wraps into 0..Length.
+        /// loop it stops at the length. With loop, reaching the length applies the rest of the
+        /// keyframes, then starts again from the first one, so the position wraps into 0..length.
         /// </summary>
         public void Update(TimeSpan elapsedAnimationTime, bool loop)
         {
-            if (elapsedAnimationTime < TimeSpan.Zero)
-                throw new ArgumentOutOfRangeException("elapsedAnimationTime");
-
             TimeSpan position = currentPosition + elapsedAnimationTime;
 
             if (position >= length)
             {
-                if (loop && length > TimeSpan.Zero)
+                if (loop)
                 {
                     // Finish this play, then begin the next from its first keyframe. Any whole
                     // plays skipped by a long step leave the same pose, so only the remainder
@@ -150,7 +100,7 @@ namespace CustomAvatarAnimation
         /// <summary>
         /// A stable sort by time: keyframes with the same time stay in the order given.
         /// </summary>
-        static Keyframe[] SortByTime(List<Keyframe> keyframes)
+        static Keyframe[] SortByTime(IList<Keyframe> keyframes)
         {
             Keyframe[] result = new Keyframe[keyframes.Count];
             for (int i = 0; i < keyframes.Count; i++)

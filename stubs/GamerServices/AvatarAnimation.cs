@@ -78,9 +78,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public void Update(TimeSpan elapsedAnimationTime, bool loop)
         {
-            if (elapsedAnimationTime < TimeSpan.Zero)
-                throw new ArgumentOutOfRangeException("elapsedAnimationTime");
-
             TimeSpan position = currentPosition + elapsedAnimationTime;
             if (position >= length && loop)
             {
@@ -109,9 +106,7 @@ namespace Microsoft.Xna.Framework.GamerServices
                 case AvatarAnimationPreset.Stand1: return TimeSpan.FromSeconds(3.5);
                 case AvatarAnimationPreset.Stand2: return TimeSpan.FromSeconds(4.0);
                 case AvatarAnimationPreset.Stand3: return TimeSpan.FromSeconds(4.5);
-                case AvatarAnimationPreset.Celebrate: return TimeSpan.FromSeconds(2.0);
-                default:
-                    throw new ArgumentOutOfRangeException("preset");
+                default: return TimeSpan.FromSeconds(2.0); // Celebrate
             }
         }
     }

@@ -4,7 +4,7 @@
 
 #region Using Statements
 using System;
-using System.Threading;
+using System.Threading.Tasks;
 #endregion
 
 namespace Microsoft.Xna.Framework.GamerServices
@@ -32,10 +32,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public static IAsyncResult BeginGetFromGamer(Gamer gamer, AsyncCallback callback, object asyncState)
         {
-            if (gamer == null)
-                throw new ArgumentNullException("gamer");
-
-            FetchResult result = new FetchResult(new AvatarDescription(), asyncState);
+            IAsyncResult result = Task.FromResult(new AvatarDescription());
             if (callback != null)
             {
                 callback(result);
@@ -48,11 +45,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public static AvatarDescription EndGetFromGamer(IAsyncResult result)
         {
-            FetchResult fetch = result as FetchResult;
-            if (fetch == null)
-                throw new ArgumentException("The result did not come from BeginGetFromGamer.", "result");
-
-            return fetch.Description;
+            return ((Task<AvatarDescription>)result).Result;
         }
 
         /// <summary>
@@ -61,57 +54,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         public static AvatarDescription CreateRandom()
         {
             return new AvatarDescription();
-        }
-
-        /// <summary>
-        /// An already-finished fetch.
-        /// </summary>
-        sealed class FetchResult : IAsyncResult
-        {
-            readonly AvatarDescription description;
-            readonly object asyncState;
-            ManualResetEvent waitHandle;
-
-            public FetchResult(AvatarDescription description, object asyncState)
-            {
-                this.description = description;
-                this.asyncState = asyncState;
-            }
-
-            public AvatarDescription Description
-            {
-                get { return description; }
-            }
-
-            public object AsyncState
-            {
-                get { return asyncState; }
-            }
-
-            public WaitHandle AsyncWaitHandle
-            {
-                get
-                {
-                    // Made on first use only, already set, since the fetch is done.
-                    if (waitHandle == null)
-                    {
-                        ManualResetEvent created = new ManualResetEvent(true);
-                        if (Interlocked.CompareExchange(ref waitHandle, created, null) != null)
-                            created.Dispose();
-                    }
-                    return waitHandle;
-                }
-            }
-
-            public bool CompletedSynchronously
-            {
-                get { return true; }
-            }
-
-            public bool IsCompleted
-            {
-                get { return true; }
-            }
         }
     }
 }

@@ -30,7 +30,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         Matrix world = Matrix.Identity;
         Matrix view = Matrix.Identity;
         Matrix projection = Matrix.Identity;
-        bool isDisposed;
 
         /// <summary>
         /// Makes a renderer for the given avatar.
@@ -46,8 +45,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public AvatarRenderer(AvatarDescription avatarDescription, bool useLoadingEffect)
         {
-            if (avatarDescription == null)
-                throw new ArgumentNullException("avatarDescription");
         }
 
         /// <summary>
@@ -82,16 +79,13 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public void Draw(IList<Matrix> bones, AvatarExpression expression)
         {
-            if (isDisposed)
-                throw new ObjectDisposedException("AvatarRenderer");
         }
 
         /// <summary>
-        /// Releases the renderer. Drawing afterwards throws.
+        /// Releases the renderer; it holds nothing to release.
         /// </summary>
         public void Dispose()
         {
-            isDisposed = true;
         }
     }
 }

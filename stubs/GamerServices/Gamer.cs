@@ -3,7 +3,6 @@
 // starts with a local profile named "Player 1" .. "Player 4".
 
 #region Using Statements
-using System;
 using Microsoft.Xna.Framework;
 #endregion
 
@@ -26,9 +25,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         internal Gamer(string gamertag)
         {
-            if (gamertag == null)
-                throw new ArgumentNullException("gamertag");
-
             this.gamertag = gamertag;
         }
 
@@ -57,7 +53,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         const int PadCount = 4;
 
         readonly SignedInGamer[] gamers = new SignedInGamer[PadCount];
-        readonly object syncRoot = new object();
 
         /// <summary>
         /// Signs in a local profile on every pad.
@@ -75,34 +70,19 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public SignedInGamer this[PlayerIndex playerIndex]
         {
-            get
-            {
-                int slot = SlotOf(playerIndex);
-                lock (syncRoot)
-                {
-                    return gamers[slot];
-                }
-            }
+            get { return gamers[(int)playerIndex]; }
         }
 
         /// <summary>
-        /// Signs a local profile in on every pad that has none. Returns how many were signed in.
+        /// Signs a local profile in on every pad that has none.
         /// </summary>
-        internal int SignInEmptyPads()
+        internal void SignInEmptyPads()
         {
-            int count = 0;
-            lock (syncRoot)
+            for (int i = 0; i < PadCount; i++)
             {
-                for (int i = 0; i < PadCount; i++)
-                {
-                    if (gamers[i] == null)
-                    {
-                        gamers[i] = CreateLocalProfile((PlayerIndex)i);
-                        count++;
-                    }
-                }
+                if (gamers[i] == null)
+                    gamers[i] = CreateLocalProfile((PlayerIndex)i);
             }
-            return count;
         }
 
         /// <summary>
@@ -110,26 +90,14 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         internal SignedInGamer Remove(PlayerIndex playerIndex)
         {
-            int slot = SlotOf(playerIndex);
-            lock (syncRoot)
-            {
-                SignedInGamer gamer = gamers[slot];
-                gamers[slot] = null;
-                return gamer;
-            }
+            SignedInGamer gamer = gamers[(int)playerIndex];
+            gamers[(int)playerIndex] = null;
+            return gamer;
         }
 
         static SignedInGamer CreateLocalProfile(PlayerIndex playerIndex)
         {
             return new SignedInGamer("Player " + ((int)playerIndex + 1), playerIndex);
-        }
-
-        static int SlotOf(PlayerIndex playerIndex)
-        {
-            int slot = (int)playerIndex;
-            if (slot < 0 || slot >= PadCount)
-                throw new ArgumentOutOfRangeException("playerIndex");
-            return slot;
         }
     }
 }

@@ -3,7 +3,6 @@
 // marketplace sells nothing, leaving the game in trial mode.
 
 #region Using Statements
-using System;
 using Microsoft.Xna.Framework;
 #endregion
 
@@ -14,7 +13,7 @@ namespace Microsoft.Xna.Framework.GamerServices
     /// </summary>
     public static class Guide
     {
-        static volatile bool isTrialMode = true;
+        static bool isTrialMode = true;
 
         /// <summary>
         /// True while the game has not been bought. Starts true and stays so, since
@@ -32,9 +31,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public static void ShowSignIn(int paneCount, bool onlineOnly)
         {
-            if (paneCount < 1 || paneCount > 4)
-                throw new ArgumentOutOfRangeException("paneCount");
-
             Gamer.SignedInGamers.SignInEmptyPads();
         }
 
@@ -44,8 +40,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public static void ShowMarketplace(PlayerIndex player)
         {
-            if ((int)player < 0 || (int)player > 3)
-                throw new ArgumentOutOfRangeException("player");
         }
     }
 }

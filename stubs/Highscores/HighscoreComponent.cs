@@ -89,11 +89,6 @@ namespace Run
         /// </summary>
         public static IGameComponent Find(GameComponentCollection components, Predicate<IGameComponent> filter)
         {
-            if (components == null)
-                throw new ArgumentNullException("components");
-            if (filter == null)
-                throw new ArgumentNullException("filter");
-
             foreach (IGameComponent component in components)
             {
                 if (filter(component))
@@ -129,21 +124,15 @@ namespace Run
         }
 
         /// <summary>
-        /// Records a time for a course under the player's gamertag ("Player N" when the pad has
-        /// no profile). A time that makes the table's top ten is put in place after any equal
-        /// times, the table is saved if the file is open, and HighscoresChanged is raised. A time
-        /// too slow for the table changes nothing. The message is accepted for the callers' sake
-        /// and not kept.
+        /// Records a time for a course under the player's gamertag. A time that makes the table's
+        /// top ten is put in place after any equal times, the table is saved if the file is open,
+        /// and HighscoresChanged is raised. A time too slow for the table changes nothing. The
+        /// message is accepted for the callers' sake and not kept.
         /// </summary>
         public void SetNewScore(PlayerIndex player, double score, int course, string message)
         {
-            if (double.IsNaN(score))
-                throw new ArgumentException("The score is not a number.", "score");
-            if (course < 0)
-                throw new ArgumentOutOfRangeException("course");
-
             List<Highscore> table = TableOf(course);
-            if (!Insert(table, new Highscore(GamertagOf(player), score)))
+            if (!Insert(table, new Highscore(Gamer.SignedInGamers[player].Gamertag, score)))
                 return;
 
             if (storage_ != null)
@@ -159,9 +148,6 @@ namespace Run
         /// </summary>
         public int GetHighscores(Highscore[] array, int course)
         {
-            if (array == null)
-                throw new ArgumentNullException("array");
-
             List<Highscore> table;
             int count = 0;
             if (tables.TryGetValue(course, out table))
@@ -224,14 +210,6 @@ namespace Run
             return true;
         }
 
-        static string GamertagOf(PlayerIndex player)
-        {
-            SignedInGamer gamer = Gamer.SignedInGamers[player];
-            if (gamer != null)
-                return gamer.Gamertag;
-            return "Player " + ((int)player + 1).ToString(CultureInfo.InvariantCulture);
-        }
-
         #endregion
 
         #region Save File
@@ -251,41 +229,28 @@ namespace Run
         }
 
         /// <summary>
-        /// Replaces the tables with those in the file. A missing file gives empty tables; lines
-        /// that cannot be read are skipped.
+        /// Replaces the tables with those in the file. A missing file gives empty tables.
         /// </summary>
         void Load(string path)
         {
             tables.Clear();
-            if (path == null || !File.Exists(path))
+            if (!File.Exists(path))
                 return;
 
-            foreach (string line in File.ReadAllLines(path, Encoding.UTF8))
+            foreach (string line in File.ReadAllLines(path))
             {
-                string[] parts = line.Split(new char[] { '\t' }, 3);
-                if (parts.Length != 3)
-                    continue;
-
-                int course;
-                double score;
-                if (!int.TryParse(parts[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out course) || course < 0)
-                    continue;
-                if (!double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out score) || double.IsNaN(score))
-                    continue;
-
+                string[] parts = line.Split('\t', 3);
+                int course = int.Parse(parts[0], CultureInfo.InvariantCulture);
+                double score = double.Parse(parts[1], CultureInfo.InvariantCulture);
                 Insert(TableOf(course), new Highscore(parts[2], score));
             }
         }
 
         /// <summary>
-        /// Writes every table to the file, through a temporary file so a failed write leaves the
-        /// old file whole.
+        /// Writes every table to the file.
         /// </summary>
         void Save(string path)
         {
-            if (path == null)
-                return;
-
             List<int> courses = new List<int>(tables.Keys);
             courses.Sort();
 
@@ -298,22 +263,12 @@ namespace Run
                     text.Append('\t');
                     text.Append(entry.Score.ToString("R", CultureInfo.InvariantCulture));
                     text.Append('\t');
-                    text.Append(CleanGamertag(entry.Gamer));
+                    text.Append(entry.Gamer);
                     text.Append('\n');
                 }
             }
 
-            string temporary = path + ".tmp";
-            File.WriteAllText(temporary, text.ToString(), new UTF8Encoding(false));
-            File.Move(temporary, path, true);
-        }
-
-        /// <summary>
-        /// Tabs and line breaks would split a line, so they become spaces.
-        /// </summary>
-        static string CleanGamertag(string gamertag)
-        {
-            return gamertag.Replace('\t', ' ').Replace('\r', ' ').Replace('\n', ' ');
+            File.WriteAllText(path, text.ToString());
         }
 
         #endregion
