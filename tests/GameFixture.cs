@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
@@ -19,6 +20,10 @@ namespace Run.Tests
 
         public GameFixture()
         {
+            // The best times are saved under the user's data folder: a fresh one for the run.
+            string data = Path.Combine(Path.GetTempPath(), "run-tests-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+
             Game = new global::Run.Run();
             Game.RunOneFrame();
         }
@@ -40,33 +45,33 @@ namespace Run.Tests
         /// </summary>
         public void Step(int frames)
         {
-            GameTime gameTime = null;
             for (int i = 0; i < frames; i++)
+                Update();
+            Screens.Draw(new GameTime(total, TimeSpan.FromSeconds(1.0 / 60)));
+        }
+
+        void Update()
+        {
+            total += TimeSpan.FromSeconds(1.0 / 60);
+            GameTime gameTime = new GameTime(total, TimeSpan.FromSeconds(1.0 / 60));
+            global::Run.Audio.Audio.Update();
+            foreach (GameComponent component in Game.Components.OfType<GameComponent>())
             {
-                total += TimeSpan.FromSeconds(1.0 / 60);
-                gameTime = new GameTime(total, TimeSpan.FromSeconds(1.0 / 60));
-                global::Run.Audio.Audio.Update();
-                foreach (GameComponent component in Game.Components.OfType<GameComponent>())
-                {
-                    if (component.Enabled)
-                        component.Update(gameTime);
-                }
+                if (component.Enabled)
+                    component.Update(gameTime);
             }
-            if (gameTime != null)
-                Screens.Draw(gameTime);
         }
 
         /// <summary>
-        /// Steps until the top screen is of type T and has finished moving on.
+        /// Steps until the top screen is of type T and has finished moving on, then draws.
         /// </summary>
         public T StepUntil<T>(int maxFrames = 600) where T : GameScreen
         {
-            for (int i = 0; i < maxFrames; i++)
-            {
-                if (Top is T && Top.ScreenState == ScreenState.Active)
-                    return (T)Top;
-                Step(1);
-            }
+            for (int i = 0; i < maxFrames && !(Top is T && Top.ScreenState == ScreenState.Active); i++)
+                Update();
+            Step(0);
+            if (Top is T && Top.ScreenState == ScreenState.Active)
+                return (T)Top;
             throw new Xunit.Sdk.XunitException("no " + typeof(T).Name + " on top, but " + Top.GetType().Name);
         }
 
