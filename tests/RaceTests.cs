@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -45,6 +46,14 @@ namespace Run.Tests
             Player runner = GameManager.gamePlayers[0];
             int trophiesBefore = GameManager.numTrophies;
 
+            // The runner plays the run animation's keyframes.
+            game.Step(6);
+            Matrix[] pose = runner.currentBoneTransforms.ToArray();
+            game.Step(12);
+            Assert.Equal(AvatarState.Running, runner.avatarState);
+            Assert.Contains(pose, m => m != Matrix.Identity);
+            Assert.NotEqual(pose, runner.currentBoneTransforms.ToArray());
+
             for (int i = 0; i < 6000 && !runner.finished; i++)
                 game.Step(1);
 
@@ -70,6 +79,19 @@ namespace Run.Tests
             game.Step(2);
             HighscoreComponent.Global.GetHighscores(best, 0);
             Assert.Contains(best, h => h != null && h.Score == time.TotalSeconds);
+        }
+
+        [Fact]
+        public void TheLobbyListsTheFiveBestTimesBestFirst()
+        {
+            double[] times = { 50, 41.5, 47, 44, 60, 39.25, 45 };
+            foreach (double time in times)
+                HighscoreComponent.Global.SetNewScore(PlayerIndex.Two, time, 29, "");
+
+            Highscore[] best = new Highscore[5];
+            Assert.Equal(5, HighscoreComponent.Global.GetHighscores(best, 29));
+            Assert.Equal(new[] { 39.25, 41.5, 44, 45, 47 }, best.Select(h => h.Score));
+            Assert.Equal("Player 2", best[0].Gamer);
         }
 
         [Fact]
