@@ -190,6 +190,12 @@ namespace Run.Tests
                 TitleScreen title = game.StepUntil<TitleScreen>();
                 Assert.Null(title.ControllingPlayer);
                 Assert.False(HighscoreComponent.Global.Enabled);
+
+                // The race and the lobby are gone: a sign-out now leaves the title alone.
+                Guide.ShowSignIn(1, false);
+                SignedInGamer.SignOut(PlayerIndex.Three);
+                game.Step(120);
+                Assert.Same(title, game.Top);
             }
             finally
             {
