@@ -27,10 +27,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         internal const int BoneCount = 71;
 
-        Matrix world = Matrix.Identity;
-        Matrix view = Matrix.Identity;
-        Matrix projection = Matrix.Identity;
-
         /// <summary>
         /// Makes a renderer for the given avatar.
         /// </summary>
@@ -48,31 +44,9 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         /// <summary>
-        /// Where the avatar stands in the world.
+        /// Where the avatar stands, and the camera it is seen by.
         /// </summary>
-        public Matrix World
-        {
-            get { return world; }
-            set { world = value; }
-        }
-
-        /// <summary>
-        /// The camera's view.
-        /// </summary>
-        public Matrix View
-        {
-            get { return view; }
-            set { view = value; }
-        }
-
-        /// <summary>
-        /// The camera's projection.
-        /// </summary>
-        public Matrix Projection
-        {
-            get { return projection; }
-            set { projection = value; }
-        }
+        public Matrix World, View, Projection;
 
         /// <summary>
         /// Would draw the avatar posed by the bone transforms; draws nothing here.
