@@ -623,11 +623,10 @@ namespace Run
                 if (instanceNums[2] > 0) graphicsDevice.DrawUserIndexedPrimitives(PrimitiveType.TriangleList, rampVertices, 0, instanceNums[2] * 4, rampIndexes, 0, instanceNums[2] * 2);
             }
 
-            // Ice is drawn last so that its blending covers everything already drawn. It uses
-            // quadEffect, not iceEffect.
+            // Ice is drawn last so that its blending covers everything already drawn.
             graphicsDevice.BlendState = BlendState.AlphaBlend;
-            quadEffect.Texture = GameContent.gameThemes[themeNum].TileIce;
-            foreach (EffectPass pass in quadEffect.CurrentTechnique.Passes)
+            iceEffect.Texture = GameContent.gameThemes[themeNum].TileIce;
+            foreach (EffectPass pass in iceEffect.CurrentTechnique.Passes)
             {
                 pass.Apply();
                 if (instanceNums[4] > 0) graphicsDevice.DrawUserIndexedPrimitives(PrimitiveType.TriangleList, iceVertices, 0, instanceNums[4] * 4, iceIndexes, 0, instanceNums[4] * 2);

@@ -57,7 +57,6 @@ namespace Run
         public float TransitionPosition
         {
             get { return transitionPosition; }
-            protected set { transitionPosition = value; }
         }
 
         float transitionPosition = 1;
@@ -73,20 +72,13 @@ namespace Run
         public ScreenState ScreenState
         {
             get { return screenState; }
-            protected set { screenState = value; }
         }
 
         ScreenState screenState = ScreenState.TransitionOn;
 
         /// <summary>
-        /// Set once ExitScreen is called; the manager removes the screen when its transition ends.
+        /// Set once ExitScreen is called; the screen is removed when its transition ends.
         /// </summary>
-        public bool IsExiting
-        {
-            get { return isExiting; }
-            protected internal set { isExiting = value; }
-        }
-
         bool isExiting = false;
 
         /// <summary>

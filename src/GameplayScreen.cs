@@ -221,8 +221,7 @@ namespace Run
 
             if (IsActive)
             {
-                // Retry puts the run back to its starting state without reloading courses. Trophy
-                // fade arrays are not touched here.
+                // Retry puts the run back to its starting state without reloading courses.
                 if (GameManager.retrySelected)
                 {
                     GameManager.retrySelected = false;
@@ -235,6 +234,14 @@ namespace Run
                     finishedCountdown = TimeSpan.FromSeconds(5);
                     GameManager.courseTime = TimeSpan.FromSeconds(0);
                     goCount = new GoCount();
+                    trophyZoom = new float[4] { 0, 0, 0, 0 };
+                    trophyAlpha = new float[4] { 0, 0, 0, 0 };
+                    timerTrophyBAlpha = new float[4] { 1, 1, 1, 1 };
+                    timerTrophyBY = new int[4] { 0, 0, 0, 0 };
+                    timerTrophySAlpha = new float[4] { 1, 1, 1, 1 };
+                    timerTrophySY = new int[4] { 0, 0, 0, 0 };
+                    timerTrophyGAlpha = new float[4] { 1, 1, 1, 1 };
+                    timerTrophyGY = new int[4] { 0, 0, 0, 0 };
                 }
 
                 // A player leaving changes the active count, so the viewport layout and projection
@@ -318,9 +325,7 @@ namespace Run
                     Audio.Audio.PlayFinishMusic();
 
                     finishedCountdown = finishedCountdown.Subtract(gameTime.ElapsedGameTime);
-                    // Seconds is the whole-second part. It reaches 0 when less than 1 s remains,
-                    // so the lobby loads about 4 s after the last finish, not 5.
-                    if (finishedCountdown.Seconds <= 0)
+                    if (finishedCountdown <= TimeSpan.Zero)
                     {
                         Audio.Audio.StopFinishMusic();
                         HighscoreComponent.Global.Enabled = true;

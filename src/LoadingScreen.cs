@@ -1,7 +1,6 @@
 #region Using Statements
 using System;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 #endregion
 
 namespace Run
@@ -14,25 +13,22 @@ namespace Run
     {
         #region Fields
 
-        bool loadingIsSlow;
-
         GameScreen[] screensToLoad;
 
         #endregion
 
         #region Initialization
 
-        private LoadingScreen(bool loadingIsSlow, GameScreen[] screensToLoad)
+        private LoadingScreen(GameScreen[] screensToLoad)
         {
-            this.loadingIsSlow = loadingIsSlow;
             this.screensToLoad = screensToLoad;
 
             TransitionOnTime = TimeSpan.FromSeconds(0.5);
         }
 
         /// <summary>
-        /// Takes every screen off, then adds screensToLoad for controllingPlayer. "Loading..." is
-        /// shown meanwhile when loadingIsSlow.
+        /// Takes every screen off, then adds screensToLoad for controllingPlayer. loadingIsSlow is
+        /// accepted for the callers' sake; every load here is quick.
         /// </summary>
         public static void Load(ScreenManager screenManager, bool loadingIsSlow,
                                 PlayerIndex? controllingPlayer,
@@ -41,7 +37,7 @@ namespace Run
             foreach (GameScreen screen in screenManager.GetScreens())
                 screen.ExitScreen();
 
-            LoadingScreen loadingScreen = new LoadingScreen(loadingIsSlow, screensToLoad);
+            LoadingScreen loadingScreen = new LoadingScreen(screensToLoad);
 
             screenManager.AddScreen(loadingScreen, controllingPlayer);
         }
@@ -71,25 +67,6 @@ namespace Run
 
                 // Loading may have taken a while; no catch-up frames for it.
                 ScreenManager.Game.ResetElapsedTime();
-            }
-        }
-
-        public override void Draw(GameTime gameTime)
-        {
-            if (loadingIsSlow)
-            {
-                SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-                SpriteFont font = ScreenManager.Font;
-
-                const string message = "Loading...";
-
-                Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
-                Vector2 viewportSize = new Vector2(viewport.Width, viewport.Height);
-                Vector2 textPosition = (viewportSize - font.MeasureString(message)) / 2;
-
-                spriteBatch.Begin();
-                spriteBatch.DrawString(font, message, textPosition, Color.White * (TransitionAlpha / 255f));
-                spriteBatch.End();
             }
         }
 

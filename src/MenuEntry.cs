@@ -130,9 +130,8 @@ namespace Run
         /// </summary>
         public virtual int GetHeight(MenuScreen screen)
         {
-            // Height and width are measured with the screen manager's font, not the font used to
-            // draw.
-            return screen.ScreenManager.Font.LineSpacing;
+            // Height and width are measured with the font used to draw.
+            return GameContent.Font3.LineSpacing;
         }
 
 
@@ -141,7 +140,7 @@ namespace Run
         /// </summary>
         public virtual int GetWidth(MenuScreen screen)
         {
-            return (int)screen.ScreenManager.Font.MeasureString(text).X;
+            return (int)GameContent.Font3.MeasureString(text).X;
         }
         /// <summary>
         /// Draws a one-pixel outline by stamping the text in bcol at the four diagonal offsets and

@@ -7,8 +7,8 @@ using Microsoft.Xna.Framework.Graphics;
 namespace Run
 {
     /// <summary>
-    /// A popup that shows a message and raises Accepted on select or Cancelled on cancel, then
-    /// closes.
+    /// A popup that shows a message and raises Accepted on select, then closes; cancel just
+    /// closes it.
     /// </summary>
     internal class MessageBoxScreen : GameScreen
     {
@@ -21,7 +21,6 @@ namespace Run
         #region Events
 
         public event EventHandler<PlayerIndexEventArgs> Accepted;
-        public event EventHandler<PlayerIndexEventArgs> Cancelled;
 
         #endregion
 
@@ -69,9 +68,6 @@ namespace Run
             }
             else if (input.IsMenuCancel(ControllingPlayer, out playerIndex))
             {
-                if (Cancelled != null)
-                    Cancelled(this, new PlayerIndexEventArgs(playerIndex));
-
                 ExitScreen();
             }
         }

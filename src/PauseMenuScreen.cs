@@ -89,6 +89,7 @@ namespace Run
             // GameContent.LoadContent.
             GameManager.gamePlayers[(int)e.PlayerIndex].Active = false;
             GameManager.gamePlayers[(int)e.PlayerIndex].avatarRenderer = null;
+            GameManager.gamePlayers[(int)e.PlayerIndex].numWins = 0;
             GameManager.someoneLeft = true;
             Audio.Audio.StopThemeMusic(GameManager.gameCourses[0].themeNum, Microsoft.Xna.Framework.Audio.AudioStopOptions.AsAuthored);
             // The lobby loads under gameController, the pad that opened this menu, not

@@ -23,8 +23,6 @@ namespace Run
         SpriteFont font;
         Texture2D blankTexture;
 
-        bool isInitialized;
-
         #endregion
 
         #region Properties
@@ -48,13 +46,6 @@ namespace Run
         {
         }
 
-        public override void Initialize()
-        {
-            base.Initialize();
-
-            isInitialized = true;
-        }
-
         protected override void LoadContent()
         {
             spriteBatch = new SpriteBatch(GraphicsDevice);
@@ -62,11 +53,6 @@ namespace Run
 
             blankTexture = new Texture2D(GraphicsDevice, 1, 1);
             blankTexture.SetData(new[] { Color.White });
-
-            foreach (GameScreen screen in screens)
-            {
-                screen.LoadContent();
-            }
         }
 
         protected override void UnloadContent()
@@ -137,12 +123,9 @@ namespace Run
         {
             screen.ControllingPlayer = controllingPlayer;
             screen.ScreenManager = this;
-            screen.IsExiting = false;
 
-            if (isInitialized)
-            {
-                screen.LoadContent();
-            }
+            // Screens are added only once the manager has loaded its own content.
+            screen.LoadContent();
 
             screens.Add(screen);
         }
@@ -152,10 +135,7 @@ namespace Run
         /// </summary>
         public void RemoveScreen(GameScreen screen)
         {
-            if (isInitialized)
-            {
-                screen.UnloadContent();
-            }
+            screen.UnloadContent();
 
             screens.Remove(screen);
             screensToUpdate.Remove(screen);

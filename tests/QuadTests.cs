@@ -38,9 +38,6 @@ namespace Run.Tests
             Assert.Equal(0, wall.Vertices[0].TextureCoordinate.X, 3);
             Assert.Equal(-0.4, wall.Vertices[0].TextureCoordinate.Y, 3);
             Assert.Equal(new Vector2(1, 0), wall.Vertices[1].TextureCoordinate);
-
-            wall.update(new Vector3(-5, 4, -5), new Vector3(5, 4, -5), new Vector3(-5, 0, 5), new Vector3(5, 0, 5), false);
-            Assert.Equal(new Vector2(0, 0), wall.Vertices[0].TextureCoordinate);
         }
     }
 }

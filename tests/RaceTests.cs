@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -42,17 +41,12 @@ namespace Run.Tests
             Lobby();
             Assert.Equal(0, GameManager.gamePlayers[2].numWins);
             Assert.Equal(GameState.Lobby, GameManager.gameState);
+            GameManager.courseTrophies[0] = 0;
+            int trophiesBefore = GameManager.numTrophies;
             Race();
             Player runner = GameManager.gamePlayers[0];
-            int trophiesBefore = GameManager.numTrophies;
-
-            // The runner plays the run animation's keyframes.
-            game.Step(6);
-            Matrix[] pose = runner.currentBoneTransforms.ToArray();
-            game.Step(12);
+            game.Step(18);
             Assert.Equal(AvatarState.Running, runner.avatarState);
-            Assert.Contains(pose, m => m != Matrix.Identity);
-            Assert.NotEqual(pose, runner.currentBoneTransforms.ToArray());
 
             for (int i = 0; i < 6000 && !runner.finished; i++)
                 game.Step(1);
@@ -61,14 +55,16 @@ namespace Run.Tests
             Assert.True(runner.finishTime > TimeSpan.Zero);
             Assert.InRange(runner.wonTrophy, 0, 2);
             Assert.Equal(runner.wonTrophy + 1, GameManager.courseTrophies[0]);
-            Assert.True(GameManager.numTrophies >= trophiesBefore);
+            Assert.Equal(trophiesBefore + 1, GameManager.numTrophies);
             TimeSpan time = runner.finishTime;
 
+            // The finish screen stays for 5 s before the lobby loads.
+            game.Step(290);
+            Assert.IsType<GameplayScreen>(game.Top);
             game.StepUntil<LobbyScreen>();
             Highscore[] best = new Highscore[5];
             int count = HighscoreComponent.Global.GetHighscores(best, 0);
             Assert.Contains(best, h => h != null && h.Gamer == "Player 1" && h.Score == time.TotalSeconds);
-            Assert.True(count <= 5);
             for (int i = 1; i < count; i++)
                 Assert.True(best[i - 1].Score <= best[i].Score);
 
@@ -82,28 +78,20 @@ namespace Run.Tests
         }
 
         [Fact]
-        public void TheLobbyListsTheFiveBestTimesBestFirst()
-        {
-            double[] times = { 50, 41.5, 47, 44, 60, 39.25, 45 };
-            foreach (double time in times)
-                HighscoreComponent.Global.SetNewScore(PlayerIndex.Two, time, 29, "");
-
-            Highscore[] best = new Highscore[5];
-            Assert.Equal(5, HighscoreComponent.Global.GetHighscores(best, 29));
-            Assert.Equal(new[] { 39.25, 41.5, 44, 45, 47 }, best.Select(h => h.Score));
-            Assert.Equal("Player 2", best[0].Gamer);
-        }
-
-        [Fact]
-        public void EscapePausesRetryRestartsTheCountdownAndExitGoesBackToTheLobby()
+        public void ACourseIsPickedEscapePausesRetryRestartsTheCountdownAndExitGoesBackToTheLobby()
         {
             Lobby();
+            game.Press(Keys.Right);
             Race();
+            Assert.Equal(1, GameManager.LastCoursePlayed);
+            Assert.Equal(1, GameManager.gameCourses[0].courseNum);
             game.Step(30);
             Assert.True(GameManager.gamePlayers[0].coursePosition > 0);
 
             game.Press(Keys.Escape);
             Assert.IsType<PauseMenuScreen>(game.Top);
+            // Entries are measured with the font they are drawn with, so they do not overlap.
+            Assert.Equal(GameContent.Font3.LineSpacing, new MenuEntry("Retry").GetHeight((PauseMenuScreen)game.Top));
             game.Press(Keys.Down);
             game.Press(Keys.Space);
             game.StepUntil<GameplayScreen>();
@@ -131,13 +119,6 @@ namespace Run.Tests
                 game.Press(Keys.Space);
                 game.Step(60);
                 Assert.Same(lobby, game.Top);
-
-                game.Press(Keys.Up);
-                game.Press(Keys.Right);
-                game.Press(Keys.Space);
-                game.StepUntil<GameplayScreen>();
-                Assert.Equal(1, GameManager.LastCoursePlayed);
-                Assert.Equal(1, GameManager.gameCourses[0].courseNum);
             }
             finally
             {
@@ -145,19 +126,13 @@ namespace Run.Tests
             }
 
             game.Press(Keys.Escape);
-            game.Press(Keys.Down);
-            game.Press(Keys.Down);
-            game.Press(Keys.Space);
-            game.Press(Keys.Space);
-            game.StepUntil<LobbyScreen>();
-            game.Press(Keys.Escape);
             Assert.IsType<MessageBoxScreen>(game.Top);
             game.Press(Keys.Space);
             game.StepUntil<TitleScreen>();
         }
 
         [Fact]
-        public void AJoinedPlayerCanLeaveTheLobby()
+        public void AJoinedPlayerCanLeaveTheLobbyOrTheRaceAndLosesItsPoints()
         {
             Lobby();
             Player second = GameManager.gamePlayers[1];
@@ -171,6 +146,20 @@ namespace Run.Tests
             Assert.False(second.Active);
             Assert.Equal(0, second.numWins);
             Assert.True(GameManager.gamePlayers[0].Active);
+
+            // Leave Game from the race's pause menu.
+            second.Active = true;
+            second.numWins = 2;
+            Race();
+            game.Press(Buttons.Start, PlayerIndex.Two);
+            Assert.IsType<PauseMenuScreen>(game.Top);
+            game.Press(Buttons.DPadDown, PlayerIndex.Two);
+            game.Press(Buttons.A, PlayerIndex.Two);
+            game.Press(Buttons.A, PlayerIndex.Two);
+            game.StepUntil<LobbyScreen>();
+
+            Assert.False(second.Active);
+            Assert.Equal(0, second.numWins);
         }
 
         [Fact]

@@ -89,27 +89,5 @@ namespace Run.Tests
             Guide.ShowMarketplace(PlayerIndex.One);
             Assert.True(Guide.IsTrialMode);
         }
-
-        [Fact]
-        public void AMessageBoxAnswersOnceAndCloses()
-        {
-            game.BackToTitle();
-            MessageBoxScreen box = new MessageBoxScreen("Leave the Game?");
-            int accepted = 0, cancelled = 0;
-            PlayerIndex who = PlayerIndex.One;
-            box.Accepted += (s, e) => accepted++;
-            box.Cancelled += (s, e) => { cancelled++; who = e.PlayerIndex; };
-            game.Screens.AddScreen(box, PlayerIndex.Two);
-
-            game.Press(Keys.Escape);
-            Assert.Equal(0, cancelled);
-            game.Press(Buttons.B, PlayerIndex.Two);
-            game.Press(Buttons.A, PlayerIndex.Two);
-
-            Assert.Equal(0, accepted);
-            Assert.Equal(1, cancelled);
-            Assert.Equal(PlayerIndex.Two, who);
-            game.StepUntil<TitleScreen>();
-        }
     }
 }

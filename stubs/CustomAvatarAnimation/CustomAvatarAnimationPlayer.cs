@@ -18,7 +18,7 @@ namespace CustomAvatarAnimation
     public class CustomAvatarAnimationPlayer
     {
         readonly TimeSpan length;
-        readonly Keyframe[] keyframes;
+        readonly IList<Keyframe> keyframes;
         readonly Matrix[] bones;
         readonly ReadOnlyCollection<Matrix> boneTransforms;
         TimeSpan currentPosition;
@@ -29,14 +29,14 @@ namespace CustomAvatarAnimation
         int currentKeyframe;
 
         /// <summary>
-        /// Sets up the animation at its start. The keyframes are sorted by time (keyframes with
-        /// equal times keep their order), and no keyframe is applied until the first Update. The
-        /// name is accepted for the callers' sake and not kept.
+        /// Sets up the animation at its start. The keyframes come in time order, and no keyframe
+        /// is applied until the first Update. The name is accepted for the callers' sake and not
+        /// kept.
         /// </summary>
         public CustomAvatarAnimationPlayer(string name, TimeSpan length, IList<Keyframe> keyframes)
         {
             this.length = length;
-            this.keyframes = SortByTime(keyframes);
+            this.keyframes = keyframes;
 
             bones = new Matrix[AvatarRenderer.BoneCount];
             for (int i = 0; i < bones.Length; i++)
@@ -55,8 +55,8 @@ namespace CustomAvatarAnimation
         }
 
         /// <summary>
-        /// Moves the animation on by the elapsed time and applies every keyframe passed. Without
-        /// loop it stops at the length. With loop, reaching the length applies the rest of the
+        /// Moves the animation on by the elapsed time and applies every keyframe passed. It always
+        /// loops (the caller never asks otherwise): reaching the length applies the rest of the
         /// keyframes, then starts again from the first one, so the position wraps into 0..length.
         /// </summary>
         public void Update(TimeSpan elapsedAnimationTime, bool loop)
@@ -65,19 +65,11 @@ namespace CustomAvatarAnimation
 
             if (position >= length)
             {
-                if (loop)
-                {
-                    // Finish this play, then begin the next from its first keyframe. Any whole
-                    // plays skipped by a long step leave the same pose, so only the remainder
-                    // counts.
-                    ApplyKeyframesUpTo(length);
-                    currentKeyframe = 0;
-                    position = TimeSpan.FromTicks(position.Ticks % length.Ticks);
-                }
-                else
-                {
-                    position = length;
-                }
+                // Finish this play, then begin the next from its first keyframe. Any whole plays
+                // skipped by a long step leave the same pose, so only the remainder counts.
+                ApplyKeyframesUpTo(length);
+                currentKeyframe = 0;
+                position = TimeSpan.FromTicks(position.Ticks % length.Ticks);
             }
 
             currentPosition = position;
@@ -89,33 +81,12 @@ namespace CustomAvatarAnimation
         /// </summary>
         void ApplyKeyframesUpTo(TimeSpan time)
         {
-            while (currentKeyframe < keyframes.Length && keyframes[currentKeyframe].Time <= time)
+            while (currentKeyframe < keyframes.Count && keyframes[currentKeyframe].Time <= time)
             {
                 Keyframe keyframe = keyframes[currentKeyframe];
                 bones[keyframe.Bone] = keyframe.Transform;
                 currentKeyframe++;
             }
-        }
-
-        /// <summary>
-        /// A stable sort by time: keyframes with the same time stay in the order given.
-        /// </summary>
-        static Keyframe[] SortByTime(IList<Keyframe> keyframes)
-        {
-            Keyframe[] result = new Keyframe[keyframes.Count];
-            for (int i = 0; i < keyframes.Count; i++)
-            {
-                // Insertion sort; the input is usually sorted already, which makes this one pass.
-                Keyframe keyframe = keyframes[i];
-                int j = i;
-                while (j > 0 && result[j - 1].Time > keyframe.Time)
-                {
-                    result[j] = result[j - 1];
-                    j--;
-                }
-                result[j] = keyframe;
-            }
-            return result;
         }
     }
 }

@@ -73,17 +73,12 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         /// <summary>
-        /// Moves the animation on by the elapsed time. Without loop it stops at Length; with loop
-        /// it wraps back to the start.
+        /// Moves the animation on by the elapsed time; it stops at Length. The caller never loops,
+        /// so loop is accepted for its sake.
         /// </summary>
         public void Update(TimeSpan elapsedAnimationTime, bool loop)
         {
-            TimeSpan position = currentPosition + elapsedAnimationTime;
-            if (position >= length && loop)
-            {
-                position = TimeSpan.FromTicks(position.Ticks % length.Ticks);
-            }
-            currentPosition = Clamp(position);
+            currentPosition = Clamp(currentPosition + elapsedAnimationTime);
         }
 
         TimeSpan Clamp(TimeSpan position)

@@ -27,17 +27,12 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         /// <summary>
-        /// Starts fetching the avatar of the given profile. The result is complete on return;
-        /// the callback, if any, runs before this returns.
+        /// Starts fetching the avatar of the given profile. The result is complete on return; the
+        /// caller polls it, so the callback and state are accepted for its sake.
         /// </summary>
         public static IAsyncResult BeginGetFromGamer(Gamer gamer, AsyncCallback callback, object asyncState)
         {
-            IAsyncResult result = Task.FromResult(new AvatarDescription());
-            if (callback != null)
-            {
-                callback(result);
-            }
-            return result;
+            return Task.FromResult(new AvatarDescription());
         }
 
         /// <summary>

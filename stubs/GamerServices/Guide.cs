@@ -13,16 +13,13 @@ namespace Microsoft.Xna.Framework.GamerServices
     /// </summary>
     public static class Guide
     {
-        static bool isTrialMode = true;
-
         /// <summary>
-        /// True while the game has not been bought. Starts true and stays so, since
-        /// ShowMarketplace sells nothing; only tests set it.
+        /// True while the game has not been bought, which is always, since ShowMarketplace sells
+        /// nothing.
         /// </summary>
         public static bool IsTrialMode
         {
-            get { return isTrialMode; }
-            internal set { isTrialMode = value; }
+            get { return true; }
         }
 
         /// <summary>
