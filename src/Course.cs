@@ -164,7 +164,9 @@ namespace Run
             shadowVertices = null;
             shadowQuads = null;
 
+            quadEffect.Dispose();
             quadEffect = null;
+            iceEffect.Dispose();
             iceEffect = null;
 
             instanceNums = null;
@@ -362,10 +364,9 @@ namespace Run
 
                                 instanceNums[0] += 1;
                             }
-                            // The left-wall test uses y > 1, not y > 0, so lane 1 never gets a
-                            // left wall and lane 0 only gets one through ramps. The right-wall
-                            // test uses y < 4 to avoid reading past lane 4.
-                            if (y > 1 && (Tiles[y - 1, x].GetType() == typeof(EmptyTile) || Tiles[y - 1, x].GetType() == typeof(IceTile)))
+                            // The left-wall test uses y > 0 and the right-wall test y < 4 to
+                            // avoid reading past lanes 0 and 4.
+                            if (y > 0 && (Tiles[y - 1, x].GetType() == typeof(EmptyTile) || Tiles[y - 1, x].GetType() == typeof(IceTile)))
                             {
                                 if (Tiles[y, x].GetType() != typeof(EmptyTile))
                                 {
@@ -659,9 +660,9 @@ namespace Run
 
         private void LoadMap(int mapNum)
         {
+            Stream s = null;
             try
             {
-                Stream s;
                 Assembly a = Assembly.GetExecutingAssembly();
                 // The resource name follows the pattern "Run.courses.NN.txt", with the course
                 // number padded to two digits, so course 3 reads "Run.courses.03.txt".
@@ -680,10 +681,8 @@ namespace Run
                 int nSplits = 0;
                 for (int i = 0; i < baseLines.Length; i++)
                 {
-                    // This only counts dividers that end in "\r", so it assumes CRLF line endings.
-                    // A divider without the "\r" would not be counted here but would still be
-                    // treated as a divider below, leaving unused columns at the end of Tiles.
-                    if (baseLines[i] == "-----\r") nSplits++;
+                    // Dividers are counted with or without the "\r", as they are told below.
+                    if (baseLines[i].Replace("\r", "") == "-----") nSplits++;
                 }
 
                 // Rows are the columns of the layout file. The first index is the lane (0–4) and
@@ -722,9 +721,9 @@ namespace Run
                             // 0, 10, 20.
                             Vector2 pos = new Vector2(-20 + i * 10, start);
                             // Each tile line must have at least 5 characters. A shorter line
-                            // throws, and the catch below then stops loading partway. A character
-                            // outside 0–6 leaves that slot null, and the loops in Update then fail
-                            // on it.
+                            // throws, and the catch below reports the course as unreadable. A
+                            // character outside 0–6 leaves that slot null, and the loops in Update
+                            // then fail on it.
                             switch (s1.Substring(i, 1))
                             {
                                 case "0":
@@ -754,14 +753,14 @@ namespace Run
                         start += 10;
                     }
                 }
-
-                // The stream is closed only on success. If parsing throws, execution jumps
-                // straight to the catch.
-                s.Close();
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                throw new InvalidDataException("Course " + mapNum.ToString("00") + " could not be read.", e);
+            }
+            finally
+            {
+                if (s != null) s.Close();
             }
         }
 

@@ -520,7 +520,6 @@ namespace Run
             {
                 MenuEntry menuEntry = menuEntries[i];
 
-                position.X = ScreenManager.GraphicsDevice.Viewport.Width / 2;
                 // Y accumulates, and each entry's height is added before it is drawn, so the first
                 // entry sits at 300 plus its own height.
                 position.Y += menuEntry.GetHeight(this);

@@ -195,6 +195,7 @@ namespace Run
         public override void UnloadContent()
         {
             SignedInGamer.SignedOut -= SignedInGamer_SignedOut;
+            hsc_.HighscoresChanged -= hsc_HighscoresChanged;
             selectedCourse.Unload();
             selectedCourse = null;
 
@@ -486,6 +487,7 @@ namespace Run
 
             // The course is rebuilt from the flat index tier*5+course, and the scroll and best
             // times restart with it.
+            selectedCourse.Unload();
             selectedCourse = new Course(currentTier * 5 + currentCourse, ScreenManager.GraphicsDevice);
             coursePosition = -100;
             RebuildScores();

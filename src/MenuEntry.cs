@@ -121,7 +121,7 @@ namespace Run
 
             // The outline colour is black scaled by the screen's transition alpha, and the fill
             // carries the same alpha.
-            DrawStrokedFont(spriteBatch, GameContent.Font3, text, position, true, (Color.Black * (float)screen.TransitionAlpha), color, 1);
+            DrawStrokedFont(spriteBatch, GameContent.Font3, text, position, true, (Color.Black * (screen.TransitionAlpha / 255f)), color, 1);
         }
 
 

@@ -245,7 +245,6 @@ namespace Run
                         {
                             isJumping = false;
                             isFalling = true;
-                            Audio.Audio.PlayerFall();
 
                             // A fall starts at no more than speed 1.0, so boosted speed does not
                             // carry into it.

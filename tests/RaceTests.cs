@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -80,8 +81,12 @@ namespace Run.Tests
         [Fact]
         public void ACourseIsPickedEscapePausesRetryRestartsTheCountdownAndExitGoesBackToTheLobby()
         {
-            Lobby();
+            LobbyScreen lobby = Lobby();
+            FieldInfo selectedCourse = typeof(LobbyScreen).GetField("selectedCourse", BindingFlags.NonPublic | BindingFlags.Instance);
+            Course preview = (Course)selectedCourse.GetValue(lobby);
             game.Press(Keys.Right);
+            // The course left behind is unloaded, its effects released.
+            Assert.Null(preview.quadEffect);
             Race();
             Assert.Equal(1, GameManager.LastCoursePlayed);
             Assert.Equal(1, GameManager.gameCourses[0].courseNum);
@@ -180,9 +185,10 @@ namespace Run.Tests
                 Assert.Null(title.ControllingPlayer);
                 Assert.False(HighscoreComponent.Global.Enabled);
 
-                // The race and the lobby are gone: a sign-out now leaves the title alone.
+                // The race, the lobbies and the earlier titles are gone: signing the same player
+                // out again leaves this title alone.
                 Guide.ShowSignIn(1, false);
-                SignedInGamer.SignOut(PlayerIndex.Three);
+                SignedInGamer.SignOut(PlayerIndex.One);
                 game.Step(120);
                 Assert.Same(title, game.Top);
             }

@@ -40,13 +40,12 @@ namespace Run.Audio
             catSFX = audioEngine.GetCategory("Default");
             catMusic = audioEngine.GetCategory("Music");
 
-            // The category volumes are set here, but the stored fields are then overwritten with
-            // other values, so musicVolume no longer matches the music category's actual volume.
+            // The category volumes are set here, and the stored fields match them.
             Audio.SetSoundVolume(1.0f);
             Audio.SetMusicVolume(0.8f);
 
             soundVolume = 1.0f;
-            musicVolume = 0.6f;
+            musicVolume = 0.8f;
 
             // Cues are fetched once up front, and the play methods fetch them again only when they
             // are no longer prepared.
