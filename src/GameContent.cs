@@ -530,7 +530,7 @@ namespace Run
             }
 
 
-            Vector2 titleposition = new Vector2(ScreenManager.GraphicsDevice.Viewport.Width / 2, (int)(120 ));
+            Vector2 titleposition = new Vector2(ScreenManager.GraphicsDevice.Viewport.Width / 2, 120);
             // Origin is the image centre, so the title is centred on titleposition.
             Vector2 rodin = new Vector2(GameContent.runTitle.Width / 2, GameContent.runTitle.Height / 2);
 

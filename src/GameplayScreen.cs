@@ -634,8 +634,8 @@ namespace Run
 
             // The time is shown as whole seconds and zero-padded milliseconds. For 65.042 s this
             // gives "65" and "042", with the culture's decimal separator drawn between them.
-            timesecs = ((int)(tempTime).TotalSeconds).ToString();
-            timemsecs = ((TimeSpan)(tempTime)).Milliseconds.ToString("000");
+            timesecs = ((int)tempTime.TotalSeconds).ToString();
+            timemsecs = tempTime.Milliseconds.ToString("000");
 
             DrawStrokedFont(ScreenManager.SpriteBatch, GameContent.Font3, dot, new Vector2(ScreenManager.GraphicsDevice.Viewport.Width - 245, 57), false, Color.Black, Color.White, 1f);
             DrawStrokedFont(ScreenManager.SpriteBatch, GameContent.Font3, timesecs, new Vector2(ScreenManager.GraphicsDevice.Viewport.Width - 255 - GameContent.Font3.MeasureString(timesecs).X, 60), false, Color.Black, Color.White, 1f);

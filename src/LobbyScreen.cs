@@ -144,7 +144,7 @@ namespace Run
             GameManager.View = Matrix.CreateLookAt(GameManager.cameraPosition, new Vector3(0, 0, -10000), Vector3.Up);
             GameManager.Projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(80.0f), 
                 ((float)ScreenManager.GraphicsDevice.Viewport.Width) /
-                ((float)ScreenManager.GraphicsDevice.Viewport.Height), 1.0f, 10000.0f);
+                ScreenManager.GraphicsDevice.Viewport.Height, 1.0f, 10000.0f);
 
 
 
@@ -483,7 +483,7 @@ namespace Run
             GameManager.View = Matrix.CreateLookAt(GameManager.cameraPosition, new Vector3(0, 0, -10000), Vector3.Up);
             GameManager.Projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(80.0f),
                 ((float)ScreenManager.GraphicsDevice.Viewport.Width) /
-                ((float)ScreenManager.GraphicsDevice.Viewport.Height), 1.0f, 10000.0f);
+                ScreenManager.GraphicsDevice.Viewport.Height, 1.0f, 10000.0f);
 
             // The course is rebuilt from the flat index tier*5+course, and the scroll and best
             // times restart with it.
@@ -642,7 +642,7 @@ namespace Run
                         // lower-left corner as the box grows.
                         Vector2 off = new Vector2(-55, 25) * gameTiers[i].boxes[j].scale;
 
-                        ScreenManager.SpriteBatch.Draw(TROPHY, new Vector2(501 + 75 * j, 360) - tiersPos + gameTiers[i].pos + off, null, Color.White * gameTiers[i].alpha, 0, new Vector2(TROPHY.Width / 2, TROPHY.Height / 2), 1 * gameTiers[i].boxes[j].scale, SpriteEffects.None, 0);
+                        ScreenManager.SpriteBatch.Draw(TROPHY, new Vector2(501 + 75 * j, 360) - tiersPos + gameTiers[i].pos + off, null, Color.White * gameTiers[i].alpha, 0, new Vector2(TROPHY.Width / 2, TROPHY.Height / 2), gameTiers[i].boxes[j].scale, SpriteEffects.None, 0);
 
                     }
 
@@ -704,7 +704,7 @@ namespace Run
                 GameManager.View = Matrix.CreateLookAt(GameManager.cameraPosition, new Vector3(0, 0, -10000), Vector3.Up);
                 GameManager.Projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(80.0f),
                     ((float)ScreenManager.GraphicsDevice.Viewport.Width) /
-                    ((float)ScreenManager.GraphicsDevice.Viewport.Height), 1.0f, 10000.0f);
+                    ScreenManager.GraphicsDevice.Viewport.Height, 1.0f, 10000.0f);
 
                 selectedCourse.Draw(gameTime, ScreenManager.SpriteBatch, ScreenManager.GraphicsDevice, coursePosition, GameManager.View, GameManager.Projection);
                 ScreenManager.GraphicsDevice.Viewport = originalViewport;
@@ -744,7 +744,7 @@ namespace Run
 
                 Vector2 off = new Vector2(-55, 25) * gameTiers[currentTier].boxes[currentCourse].scale;
 
-                ScreenManager.SpriteBatch.Draw(TROPHY, new Vector2(501 + 75 * currentCourse, 360) - tiersPos + gameTiers[currentTier].pos + off, null, Color.White * gameTiers[currentTier].alpha, 0, new Vector2(TROPHY.Width / 2, TROPHY.Height / 2), 1 * gameTiers[currentTier].boxes[currentCourse].scale, SpriteEffects.None, 0);
+                ScreenManager.SpriteBatch.Draw(TROPHY, new Vector2(501 + 75 * currentCourse, 360) - tiersPos + gameTiers[currentTier].pos + off, null, Color.White * gameTiers[currentTier].alpha, 0, new Vector2(TROPHY.Width / 2, TROPHY.Height / 2), gameTiers[currentTier].boxes[currentCourse].scale, SpriteEffects.None, 0);
 
             }
 

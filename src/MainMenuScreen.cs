@@ -57,7 +57,7 @@ namespace Run
             // The camera looks straight down the negative Z axis from 25 units up. The 1 to 10000
             // depth range covers the far look-at point.
             GameManager.View = Matrix.CreateLookAt(GameManager.cameraPosition, new Vector3(0f, 0f, -10000), Vector3.Up);
-            GameManager.Projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(80.0f), ((float)ScreenManager.GraphicsDevice.Viewport.Width / (float)ScreenManager.GraphicsDevice.Viewport.Height), 1.0f, 10000.0f);
+            GameManager.Projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(80.0f), ((float)ScreenManager.GraphicsDevice.Viewport.Width / ScreenManager.GraphicsDevice.Viewport.Height), 1.0f, 10000.0f);
             
             // A random theme and layout are picked each time the menu loads. The float range is
             // truncated to an int.

@@ -20,8 +20,6 @@ namespace Run
             TransitionOffTime = TimeSpan.FromSeconds(0.1);
             // Marked as a popup, so the screens beneath it are not taken off while this one shows.
             IsPopup = true;
-
-            return;
         }
 
         public override void LoadContent()
@@ -29,15 +27,11 @@ namespace Run
             background = this.ScreenManager.Game.Content.Load<Texture2D>(@"OtherGamesScreen");
             
             base.LoadContent();
-
-            return;
         }
 
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
-
-            return;
         }
 
         public override void Draw(GameTime gameTime)
@@ -51,8 +45,6 @@ namespace Run
             this.ScreenManager.SpriteBatch.End();
 
             base.Draw(gameTime);
-
-            return;
         }
         
         public override void HandleInput(InputState input)
@@ -65,8 +57,6 @@ namespace Run
             {
                 ExitScreen();
             }
-
-            return;
         }
     }
 }

@@ -89,8 +89,6 @@ namespace Run
 
             Dudetransforms = new Matrix[PcDude.Bones.Count];
             PcDude.CopyAbsoluteBoneTransformsTo(Dudetransforms);
-
-            return;
         }
 
         public void Update(GameTime gameTime)
@@ -191,7 +189,7 @@ namespace Run
                 // The course ends upper bound * 10 units in, and the player finishes 60 short of
                 // that. Example: upper bound 50 finishes once coursePosition passes 440. The
                 // finished flag keeps this block from running twice.
-                if (((int)GameManager.gameCourses[playerNumber].Tiles.GetUpperBound(1) * 10) - coursePosition < 60 && finished == false)
+                if ((GameManager.gameCourses[playerNumber].Tiles.GetUpperBound(1) * 10) - coursePosition < 60 && finished == false)
                 {
                     finished = true;
                     finishTime = GameManager.courseTime;
@@ -204,7 +202,7 @@ namespace Run
                         // Later indices overwrite earlier ones, so the highest matching index
                         // wins. With trophyTimes ordered from slowest to fastest, that is the best
                         // trophy earned.
-                        if (finishTime <= TimeSpan.FromSeconds((double)GameManager.gameCourses[playerNumber].trophyTimes[i])) { wonTrophy = i; }
+                        if (finishTime <= TimeSpan.FromSeconds(GameManager.gameCourses[playerNumber].trophyTimes[i])) { wonTrophy = i; }
                     }
                     if (wonTrophy > -1)
                     {
@@ -601,8 +599,6 @@ namespace Run
             {
                 GameManager.gameCourses[playerNumber].finishLinePosition = Vector3.Zero;
             }
-
-            return;
         }
 
         #region Avatar Requirments

@@ -134,16 +134,16 @@ namespace Run
 
             // The cover grows 0.01 per frame, so it reaches full size after about 100 frames while
             // spinning 0.3 radians per frame.
-            if (coverScale < 1) { coverScale += 1 * 0.01f; coverRot += 1 * 0.3f; }
+            if (coverScale < 1) { coverScale += 0.01f; coverRot += 0.3f; }
             if (coverScale >= 1)
             {
                 // After full size it keeps spinning until coverRot reaches 6, then holds at 6.15.
-                if (coverRot < 1 * 6) { coverRot += 1 * 0.3f; }
+                if (coverRot < 6) { coverRot += 0.3f; }
                 else
                 {
                     // 6.15 is kept below 2π (about 6.283), so the wrap to zero below never fires
                     // once the cover has settled.
-                    coverRot = (float)(1 * 6 + 0.15);
+                    coverRot = 6.15f;
                     if (ControllingPlayer == null) { pressStart = true; }
                     else { open = true; }
                 }
