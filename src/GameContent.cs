@@ -308,7 +308,7 @@ namespace Run
         {
             Position = new Vector3(pos.X, 5, pos.Y);
             // Vector3 is a struct, so DrawPosition starts as an independent copy of Position.
-            DrawPosition = new Vector3(0, 0, 0) + Position;
+            DrawPosition = Position;
         }
 
         public virtual void Update(GameTime gameTime, float coursePosition)
@@ -500,7 +500,6 @@ namespace Run
             // power curve to make things look more interesting (this makes
             // the movement slow down as it nears the end).
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            SpriteFont font = ScreenManager.Font;
 
             Vector2 position = new Vector2(ScreenManager.GraphicsDevice.Viewport.Width / 2, 300);
 

@@ -382,7 +382,6 @@ namespace Run
                 {
                     int playerIndex = (int)GameManager.gamePlayers[i].playerIndex;
 
-                    KeyboardState keyboardState = input.CurrentKeyboardStates[playerIndex];
                     GamePadState gamePadState = input.CurrentGamePadStates[playerIndex];
 
                     // The game pauses either if the user presses the pause button, or if

@@ -358,10 +358,6 @@ namespace Run
                 throw new ArgumentNullException("input");
             
             
-            int p1 = (int)ControllingPlayer;
-
-            GamePadState gamePadState = input.CurrentGamePadStates[p1];
-
 
 
 

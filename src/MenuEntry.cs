@@ -109,15 +109,12 @@ namespace Run
             // Draw the selected entry in red, otherwise white.
             Color color = isSelected ? Color.Red : Color.White;
 
-            double time = gameTime.TotalGameTime.TotalSeconds;
-
             // Modify the alpha to fade text out during transitions.
             color = new Color(color.R, color.G, color.B, screen.TransitionAlpha);
 
             // Draw text, centered on the middle of each line.
             ScreenManager screenManager = screen.ScreenManager;
             SpriteBatch spriteBatch = screenManager.SpriteBatch;
-            SpriteFont font = screenManager.Font;
 
             // The outline colour is black scaled by the screen's transition alpha, and the fill
             // carries the same alpha.
