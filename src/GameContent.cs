@@ -531,11 +531,11 @@ namespace Run
 
             Vector2 titleposition = new Vector2(ScreenManager.GraphicsDevice.Viewport.Width / 2, 120);
             // Origin is the image centre, so the title is centred on titleposition.
-            Vector2 rodin = new Vector2(GameContent.runTitle.Width / 2, GameContent.runTitle.Height / 2);
+            Vector2 origin = new Vector2(GameContent.runTitle.Width / 2, GameContent.runTitle.Height / 2);
 
             // At TransitionPosition 1 the title rises 200 pixels, to a centre of y -80.
             titleposition.Y -= transitionOffset * 200;
-            spriteBatch.Draw(GameContent.runTitle, titleposition, null, Color.White, 0.0f, rodin, 1.0f, SpriteEffects.None, 0.0f);
+            spriteBatch.Draw(GameContent.runTitle, titleposition, null, Color.White, 0.0f, origin, 1.0f, SpriteEffects.None, 0.0f);
 
             spriteBatch.End();
   

@@ -640,7 +640,7 @@ namespace Run
             DrawStrokedFont(ScreenManager.SpriteBatch, GameContent.Font3, timesecs, new Vector2(ScreenManager.GraphicsDevice.Viewport.Width - 255 - GameContent.Font3.MeasureString(timesecs).X, 60), false, Color.Black, Color.White, 1f);
             DrawStrokedFont(ScreenManager.SpriteBatch, GameContent.Font3, timemsecs, new Vector2(ScreenManager.GraphicsDevice.Viewport.Width - 230, 60), false, Color.Black, Color.White, 1f);
 
-            Texture2D ttr = null;
+            Texture2D timerTrophy = null;
             // While the time is under trophyTimes[i], the small icon stays in place. Once the time
             // passes it, the icon loses 0.01 alpha per frame (about 100 frames to vanish) and
             // slides down 1 pixel per frame, up to 100 pixels. All three icons draw at the same
@@ -652,17 +652,17 @@ namespace Run
                     switch (i)
                     {
                         case 0:
-                            ttr = GameContent.trophyBronzeS;
+                            timerTrophy = GameContent.trophyBronzeS;
                             break;
                         case 1:
-                            ttr = GameContent.trophySilverS;
+                            timerTrophy = GameContent.trophySilverS;
                             break;
                         case 2:
-                            ttr = GameContent.trophyGoldS;
+                            timerTrophy = GameContent.trophyGoldS;
                             break;
                     }
-                    if (ttr != null)
-                        ScreenManager.SpriteBatch.Draw(ttr, new Vector2(ScreenManager.GraphicsDevice.Viewport.Width - 140, 55), null, Color.White,
+                    if (timerTrophy != null)
+                        ScreenManager.SpriteBatch.Draw(timerTrophy, new Vector2(ScreenManager.GraphicsDevice.Viewport.Width - 140, 55), null, Color.White,
                            0f, Vector2.Zero, 1f, SpriteEffects.None, 1f);
                 }
                 else
@@ -674,8 +674,8 @@ namespace Run
                                 timerTrophyBAlpha[player] -= 0.01f;
                             if (timerTrophyBY[player] < 100)
                                 timerTrophyBY[player]++;
-                            ttr = GameContent.trophyBronzeS;
-                            ScreenManager.SpriteBatch.Draw(ttr, new Vector2(ScreenManager.GraphicsDevice.Viewport.Width - 140, 55 + timerTrophyBY[player]), null, Color.White * timerTrophyBAlpha[player],
+                            timerTrophy = GameContent.trophyBronzeS;
+                            ScreenManager.SpriteBatch.Draw(timerTrophy, new Vector2(ScreenManager.GraphicsDevice.Viewport.Width - 140, 55 + timerTrophyBY[player]), null, Color.White * timerTrophyBAlpha[player],
                            0f, Vector2.Zero, 1f, SpriteEffects.None, 1f);
                             break;
                         case 1:
@@ -683,8 +683,8 @@ namespace Run
                                 timerTrophySAlpha[player] -= 0.01f;
                             if (timerTrophySY[player] < 100)
                                 timerTrophySY[player]++;
-                            ttr = GameContent.trophySilverS;                            
-                            ScreenManager.SpriteBatch.Draw(ttr, new Vector2(ScreenManager.GraphicsDevice.Viewport.Width - 140, 55 + timerTrophySY[player]), null, Color.White * timerTrophySAlpha[player],
+                            timerTrophy = GameContent.trophySilverS;                            
+                            ScreenManager.SpriteBatch.Draw(timerTrophy, new Vector2(ScreenManager.GraphicsDevice.Viewport.Width - 140, 55 + timerTrophySY[player]), null, Color.White * timerTrophySAlpha[player],
                             0f, Vector2.Zero, 1f, SpriteEffects.None, 1f);
                             break;
                         case 2:
@@ -692,8 +692,8 @@ namespace Run
                                 timerTrophyGAlpha[player] -= 0.01f;
                             if (timerTrophyGY[player] < 100)
                                 timerTrophyGY[player]++;
-                            ttr = GameContent.trophyGoldS;                            
-                            ScreenManager.SpriteBatch.Draw(ttr, new Vector2(ScreenManager.GraphicsDevice.Viewport.Width - 140, 55 + timerTrophyGY[player]), null, Color.White * timerTrophyGAlpha[player],
+                            timerTrophy = GameContent.trophyGoldS;                            
+                            ScreenManager.SpriteBatch.Draw(timerTrophy, new Vector2(ScreenManager.GraphicsDevice.Viewport.Width - 140, 55 + timerTrophyGY[player]), null, Color.White * timerTrophyGAlpha[player],
                             0f, Vector2.Zero, 1f, SpriteEffects.None, 1f);
                             break;
                     }

@@ -140,22 +140,20 @@ namespace Run
 
         private void DrawTheme(int theme, Boolean squish)
         {
-            double _horizonHeight;
-            double _horizonWidth;
+            int _horizonWidth;
+            int _horizonHeight;
 
             // Get some screen dimensions.
             Viewport viewport = GameManager.screenManager.GraphicsDevice.Viewport;
-            // The names are swapped: _horizonHeight holds the viewport width and _horizonWidth
-            // holds the height. The background and horizon layers together fill the whole
-            // viewport.
-            _horizonHeight = viewport.Width;
-            _horizonWidth = GameManager.screenManager.GraphicsDevice.Viewport.Height;
+            // The background and horizon layers together fill the whole viewport.
+            _horizonWidth = viewport.Width;
+            _horizonHeight = GameManager.screenManager.GraphicsDevice.Viewport.Height;
 
             ScreenManager.SpriteBatch.Begin();
 
             //draw background of the current theme
-            ScreenManager.SpriteBatch.Draw(GameContent.gameThemes[theme].Background, new Rectangle(0, 0, (int)_horizonHeight, (int)(_horizonWidth)), Color.White);
-            ScreenManager.SpriteBatch.Draw(GameContent.gameThemes[theme].Horizon, new Rectangle(0, 0, (int)_horizonHeight, (int)(_horizonWidth)), Color.White);
+            ScreenManager.SpriteBatch.Draw(GameContent.gameThemes[theme].Background, new Rectangle(0, 0, _horizonWidth, _horizonHeight), Color.White);
+            ScreenManager.SpriteBatch.Draw(GameContent.gameThemes[theme].Horizon, new Rectangle(0, 0, _horizonWidth, _horizonHeight), Color.White);
             ScreenManager.SpriteBatch.End();
         }
 

@@ -167,8 +167,7 @@ namespace Run
             // The selected entry grows by 0.02 per frame up to about 1.15, and the others shrink
             // back toward 1.
             if (menuItems[selectedItem].scale < 1.15f) { menuItems[selectedItem].scale += 0.02f; }
-            // Five is the length of menuItems.
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < menuItems.Length; i++)
             {
                 if ((i != selectedItem) && (menuItems[i].scale > 1)) { menuItems[i].scale -= 0.02f; }
             }
@@ -217,7 +216,7 @@ namespace Run
                 // unlock entry.
                 Vector2 drawpos = new Vector2(640, Guide.IsTrialMode ? 200 : 250);
 
-                for (int i = 0; i < 5; i++)
+                for (int i = 0; i < menuItems.Length; i++)
                 {
                     // The unlock entry is drawn only in trial mode; skipped entries don't move
                     // drawpos, so no gap is left.
